@@ -62,7 +62,7 @@ namespace GE
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             FreetypeFont.DrawString(spriteBatch, "게임 오버 : Wave " + wave, new Vector2(100, 100), -0, 36, Color.White);
 

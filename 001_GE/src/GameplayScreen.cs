@@ -73,7 +73,7 @@ namespace GE
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
 
             hero = new Hero(content.Load<CharacterData>("Hero/Hero_weak"), new Vector2(Config.mapWidth - 100, Config.Baseline));
-            hero.State = Character.AnimationState.Walk;
+            hero.State = Character.AnimationState.BACKWARD;
 
 
             castle = new Castle("마왕성", "뭔가 강해 보인다", new Vector2(0, Config.Baseline)); //마왕성
@@ -118,9 +118,9 @@ namespace GE
                 {
                     Character enemy = enemyList[i];
 
-                    // An enemy is removed only once its hitpoints are zero and it has returned to
-                    // Stand, so a dying monster stays in the list until that animation finishes.
-                    if (enemy.Hitpoint == 0 && enemy.State == Character.AnimationState.Stand)
+                    // An enemy is removed only once its hitpoints are zero and it walks FORWARD again after
+                    // its knockback, so a dying monster stays in the list until that animation finishes.
+                    if (enemy.Hitpoint == 0 && enemy.State == Character.AnimationState.FORWARD)
                     {
                         enemyList.Remove(enemy);
                         // Step back one slot after removing, otherwise the enemy that shifts into
@@ -197,7 +197,7 @@ namespace GE
             hero = new Hero(content.Load<CharacterData>("Hero/Hero_weak"),
                 new Vector2(Config.mapWidth, Config.Baseline));
             hero.setLevel(heroLevel);
-            hero.State = Character.AnimationState.Walk;
+            hero.State = Character.AnimationState.BACKWARD;
 
             // Monsters left over from the cleared wave are discarded and are not refunded.
             enemyList.Clear();
@@ -212,7 +212,7 @@ namespace GE
             // instance. If gold is short, it is simply dropped and nothing is charged.
             Character newEnemy = MonsterFactory.getMonster(selectedMonsterClass, selectedMonsterKind, new Vector2(100, Config.Baseline));
             
-            newEnemy.State = Character.AnimationState.Stand;
+            newEnemy.State = Character.AnimationState.FORWARD;
 
             if (money >= newEnemy.Price)
             {
@@ -223,9 +223,8 @@ namespace GE
         }
         private void upgrade(int id)
         {
-            // Gold must exceed the price, not merely equal it. Either way the selection returns to
-            // the monster menu.
-            if (money > status.getPrice(selectedUpgrade))
+            // Gold must cover the price. Either way the selection returns to the monster menu.
+            if (money >= status.getPrice(selectedUpgrade))
             {
                 money -= status.getPrice(selectedUpgrade);
                 status.Upgrade(selectedUpgrade);
@@ -436,7 +435,7 @@ namespace GE
 
             // Our player and enemy are both actually just text strings.
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Every world object is drawn shifted by scroll, and the menus and texts after them
             // are drawn unshifted.

@@ -61,7 +61,7 @@ namespace GE
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // The third argument appears to be a slant amount; the credits use 0 and the title
             // texts use -0.03.
