@@ -47,7 +47,7 @@ namespace GE.Tests
                 Assert.Equal("Castle-Awkwarding", Song());
 
                 // The red line "계속하려면 space키를 누르세요." stands on y 500 from x 300: its glyphs
-                // cover part of that band, not all of it as boxes would.
+                // cover under a third of that band, where boxes would cover half.
                 device.Clear(Color.Black);
                 game.Manager.Draw(new GameTime());
                 Color[] pixels = new Color[800 * 600];
@@ -57,7 +57,7 @@ namespace GE.Tests
                     for (int x = 300; x < 520; x++)
                         if (pixels[y * 800 + x].R > 200 && pixels[y * 800 + x].G < 60)
                             red++;
-                Assert.InRange(red, 200, 220 * 25 / 2);
+                Assert.InRange(red, 200, 220 * 25 / 3);
             });
         }
 

@@ -118,8 +118,8 @@ namespace GE
                 {
                     Character enemy = enemyList[i];
 
-                    // An enemy is removed only once its hitpoints are zero and it walks FORWARD again after
-                    // its knockback, so a dying monster stays in the list until that animation finishes.
+                    // An enemy is removed only once its hitpoints are zero and its knockback has ended
+                    // in FORWARD, so a dying monster stays in the list until that animation finishes.
                     if (enemy.Hitpoint == 0 && enemy.State == Character.AnimationState.FORWARD)
                     {
                         enemyList.Remove(enemy);
