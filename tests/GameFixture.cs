@@ -210,12 +210,13 @@ namespace GE.Tests
         }
 
         /// <summary>
-        /// Starts a game from the title with Space and lets the WAVE 0 banner and the play field's
-        /// fade-in pass.
+        /// Starts a game from the title with Space, skips the intro with another, and lets the
+        /// WAVE 0 banner and the play field's fade-in pass.
         /// </summary>
         public GameScreen NewGame()
         {
             ShowTitle();
+            Press(SdlKey.Space);
             Press(SdlKey.Space);
             Step(6);
             return Screen("GameplayScreen");

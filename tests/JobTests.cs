@@ -64,7 +64,13 @@ namespace GE.Tests
         public void SpaceStartsAGameUnderTheWaveZeroBannerThenThePlayFieldFadesIn()
         {
             game.ShowTitle();
-            game.Press(SdlKey.Space);
+            // The intro's lines show for 2.5 s, though the Space that left the title is held on.
+            game.KeyDown(SdlKey.Space);
+            game.Step(0.5);
+            game.KeyUp(SdlKey.Space);
+            game.Step(2);
+            Assert.Equal(new[] { "longroScreen" }, game.Screens.Select(s => s.GetType().Name));
+            game.Step(0.1);
             Assert.Equal(new[] { "GameplayScreen", "WaveScreen" }, game.Screens.Select(s => s.GetType().Name));
             GameScreen play = game.Screen("GameplayScreen");
             GameScreen banner = game.Screen("WaveScreen");
@@ -239,6 +245,9 @@ namespace GE.Tests
             game.Step(0.5);
             Assert.DoesNotContain(play, game.Screens);
 
+            // Space leaves for the intro, and a second Space skips it.
+            game.Press(SdlKey.Space);
+            Assert.Equal(new[] { "longroScreen" }, game.Screens.Select(s => s.GetType().Name));
             game.Press(SdlKey.Space);
             GameScreen again = game.Screen("GameplayScreen");
             Assert.NotSame(play, again);

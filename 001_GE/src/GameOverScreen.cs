@@ -21,6 +21,7 @@ namespace GE
         double playTime;
         Hero hero;
         Song song;
+        ContentManager content;
         double totalTime = 0;
 
         /// <summary>
@@ -35,10 +36,15 @@ namespace GE
         public override void LoadContent()
         {
             base.LoadContent();
-            ContentManager content = new ContentManager(ScreenManager.Game.Services, "Content");
+            content = new ContentManager(ScreenManager.Game.Services, "Content");
             song = content.Load<Song>("BGM/gameover");
             MediaPlayer.Play(song);
             MediaPlayer.IsRepeating = true;
+        }
+
+        public override void UnloadContent()
+        {
+            content.Unload();
         }
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus,

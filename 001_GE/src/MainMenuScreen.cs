@@ -16,6 +16,7 @@ namespace GE
     public class MainMenuScreen : GameScreen
     {
         Song song;
+        ContentManager content;
 
         #region Initialization
         public MainMenuScreen()
@@ -30,10 +31,15 @@ namespace GE
         {
             base.LoadContent();
             // This screen makes its own ContentManager, separate from the one in GameplayScreen.
-            ContentManager content = new ContentManager(ScreenManager.Game.Services, "Content");
+            content = new ContentManager(ScreenManager.Game.Services, "Content");
             song = content.Load<Song>("BGM/Castle-Awkwarding");
             MediaPlayer.Play(song);
             MediaPlayer.IsRepeating = true;
+        }
+
+        public override void UnloadContent()
+        {
+            content.Unload();
         }
         public override void Update(GameTime gameTime, bool otherScreenHasFocus,
                                                        bool coveredByOtherScreen)

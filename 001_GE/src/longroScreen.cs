@@ -11,6 +11,8 @@ namespace GE
     class longroScreen : GameScreen
     {
         double time;
+        // The Space press that left the previous screen is still down; only a new press skips.
+        bool spaceHeld = true;
         List<TimeText> textList = new List<TimeText>();
 
         public longroScreen()
@@ -24,9 +26,10 @@ namespace GE
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
-            // Elapsed seconds since the screen was created. Draw passes this to every TimeText.
+            // Elapsed seconds since the screen was created. Draw passes this to every TimeText. The
+            // screen leaves once the last line has faded out at 2.5 s, or on Space.
             time += gameTime.ElapsedGameTime.TotalSeconds;
-            if (time > 0 ||Keyboard.GetState().IsKeyDown(Keys.Space))
+            if (time > 2.5 || (!spaceHeld && Keyboard.GetState().IsKeyDown(Keys.Space)))
             {
                 // GameplayScreen is added before WaveScreen, so the wave banner goes on top of the
                 // play field. Wave 0 with a null hero makes WaveScreen show the start banner.
@@ -34,6 +37,7 @@ namespace GE
                 ScreenManager.AddScreen(new GameplayScreen(), PlayerIndex.One);
                 ScreenManager.AddScreen(new WaveScreen(0, null), PlayerIndex.One);
             }
+            spaceHeld = Keyboard.GetState().IsKeyDown(Keys.Space);
         }
 
         public override void Draw(GameTime gameTime)

@@ -16,6 +16,7 @@ namespace GE.Font
         freetypeCLR.freetype ft;
         Dictionary<char, FreetypeChar> fontCache;
         Dictionary<ColoredChar, FreetypeChar> coloredFontCache;
+        List<FreetypeChar> clearedChars = new List<FreetypeChar>();
         long font_size;
         static Dictionary<long, FreetypeFont> fontMap = new Dictionary<long, FreetypeFont>();
         static GraphicsDevice gd;
@@ -160,9 +161,15 @@ namespace GE.Font
             coloredFontCache.Add(key, fchar);
 
             // The whole cache is cleared once it passes 1000 entries instead of evicting single
-            // entries. The textures are not disposed here.
+            // entries. Its textures are disposed at the next clear, as the sprite batch being
+            // drawn may still hold some of them.
             if (coloredFontCache.Count > 1000)
+            {
+                foreach (FreetypeChar cleared in clearedChars)
+                    cleared.tex.Dispose();
+                clearedChars = new List<FreetypeChar>(coloredFontCache.Values);
                 coloredFontCache.Clear();
+            }
 
             return fchar;
 
