@@ -22,12 +22,12 @@ namespace GE.Font
         static GraphicsDevice gd;
         static string font_path;
         /// <summary>
-        /// Reads the static font_path instead of the argument, copying it in 32 KB chunks.
+        /// Reads the font file, copying it in 32 KB chunks.
         /// </summary>
         byte[] getByte(string path)
         {
             byte[] mem = new byte[32768];
-            using(FileStream fs = File.OpenRead(font_path))
+            using(FileStream fs = File.OpenRead(path))
             {
                 using (MemoryStream ms = new MemoryStream())
                 {
@@ -142,9 +142,9 @@ namespace GE.Font
                     // Rows whose index is above height*(1-percent) get the top colour. With
                     // percent 1 every row is bottom, and with 0 every row is top.
                     if(i/bmp.width < bmp.height * (1-percent))
-                        colors[i] = new Color(top.R, top.G, top.B, (byte)bmp.bitmap[i]);
+                        colors[i] = new Color(top.R, top.G, top.B, bmp.bitmap[i]);
                     else
-                        colors[i] = new Color(bottom.R, bottom.G, bottom.B, (byte)bmp.bitmap[i]);
+                        colors[i] = new Color(bottom.R, bottom.G, bottom.B, bmp.bitmap[i]);
                 }
                 tex = new Texture2D(gd, bmp.width, bmp.height);
                 tex.SetData(colors);
@@ -152,7 +152,7 @@ namespace GE.Font
             else
             {
 
-                Color[] blank = { new Color(0, 0, 0, 0) };
+                Color[] blank = { Color.Transparent };
                 tex = new Texture2D(gd, 1, 1);
                 tex.SetData(blank);
             }
@@ -190,14 +190,14 @@ namespace GE.Font
                 Color[] colors = new Color[bmp.width * bmp.height];
                 for (long i = 0; i < bmp.bitmap.Length; i++)
                 {
-                    colors[i] = new Color((byte)255, (byte)255, (byte)255, (byte)bmp.bitmap[i]);
+                    colors[i] = new Color((byte)255, (byte)255, (byte)255, bmp.bitmap[i]);
                 }
                 tex = new Texture2D(gd, bmp.width, bmp.height);
                 tex.SetData(colors);
             }
             else
             {
-                Color[] blank = { new Color(0, 0, 0, 0) };
+                Color[] blank = { Color.Transparent };
                 tex = new Texture2D(gd, 1, 1);
                 tex.SetData(blank);
             }
