@@ -483,7 +483,7 @@ namespace GE.Objects
         protected override void LevelUp()
         {
             level++;
-            float per = (float)hitpoint/maxhitpoint;
+            float per = hitpoint/maxhitpoint;
             maxhitpoint = (long)(80 + 20 * level + 0.2 * Math.Pow(level, 3));
             hitpoint = maxhitpoint*per;
         }
