@@ -30,7 +30,7 @@ namespace GE
         double playTime = 0;
         long wave = 1;
 
-        GE.Objects.UpgradeStatus status = new GE.Objects.UpgradeStatus();
+        UpgradeStatus status = new UpgradeStatus();
 
         int heroLevel = 1;
         long money = 50;
@@ -361,10 +361,6 @@ namespace GE
 
         private void drawUpgradeMenu(SpriteBatch spriteBatch)
         {
-            Color inActiveColor = Color.White;
-            Color activeColor = Color.Blue;
-            
-            Color dimmedColor = new Color(70, 70, 70);
             for (int i = 0; i < upgradeMenuList.Count; i++)
             {
                 Menu menu = upgradeMenuList[i];
