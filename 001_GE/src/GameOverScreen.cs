@@ -70,14 +70,14 @@ namespace GE
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-            FreetypeFont.DrawString(spriteBatch, "게임 오버 : Wave " + wave, new Vector2(100, 100), -0, 36, Color.White);
+            FreetypeFont.DrawString(spriteBatch, "게임 오버 : Wave " + wave, new Vector2(100, 100), 0, 36, Color.White);
 
             // hero is the hero that won the final battle, so its level is the highest reached.
             FreetypeFont.DrawString(spriteBatch, "용사를 레벨 " + hero.Level + "까지 키우셨습니다.", new Vector2(100, 150), 12, Color.White);
 
             FreetypeFont.DrawString(spriteBatch, "플레이 타임은 총 " + (long)playTime + "초 입니다.", new Vector2(100, 180), 12, Color.White);
 
-            FreetypeFont.DrawString(spriteBatch, "다시 하려면 space키를 누르세요.", new Vector2(300, 500), -0, 12, Color.Red);
+            FreetypeFont.DrawString(spriteBatch, "다시 하려면 space키를 누르세요.", new Vector2(300, 500), 0, 12, Color.Red);
             
             spriteBatch.End();
         }

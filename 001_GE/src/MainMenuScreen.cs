@@ -69,8 +69,8 @@ namespace GE
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-            // The third argument appears to be a slant amount; the credits use 0 and the title
-            // texts use -0.03.
+            // The third argument is the angle in radians that the text is turned by; the credits
+            // use 0 and the title texts use -0.03.
             FreetypeFont.DrawString(spriteBatch, "마왕의 성", new Vector2(150, 200), -0.03f, 64, Color.CadetBlue);
             FreetypeFont.DrawString(spriteBatch, "본격 용사를 키워서 잡아먹는 텍스트 라인 디펜스 게임", new Vector2(150, 240), -0.03f,16, Color.White);
             FreetypeFont.DrawString(spriteBatch, "왠지 디자인이 조금 pt같기는 하지만 뭐, 상관 없어!", new Vector2(200, 260), -0.03f, 12, Color.White);
@@ -82,7 +82,7 @@ namespace GE
             FreetypeFont.DrawString(spriteBatch, "Thanks to: Tester-01, @sample_user", new Vector2(500, 410), 0, 12, Color.White);
 
 
-            FreetypeFont.DrawString(spriteBatch, "계속하려면 space키를 누르세요.", new Vector2(300, 500), -0, 12, Color.Red);
+            FreetypeFont.DrawString(spriteBatch, "계속하려면 space키를 누르세요.", new Vector2(300, 500), 0, 12, Color.Red);
             
             spriteBatch.End();
         }

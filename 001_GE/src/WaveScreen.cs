@@ -78,7 +78,7 @@ namespace GE
                 Font.FreetypeFont.DrawString(spriteBatch, "용사를 레벨 " + hero.Level + "까지 키우셨습니다.", new Vector2(100, 150), 12, Color.White);
                 // N0 adds group separators and no decimals, for example 12345 becomes "12,345",
                 // using the current culture's separator.
-                Font.FreetypeFont.DrawString(spriteBatch, "총 " + string.Format("{0:N0}",(hero.getEarnedMoney(wave)))+ " 골드를 획득!", new Vector2(100, 170), 12, Color.White);
+                Font.FreetypeFont.DrawString(spriteBatch, "총 " + string.Format("{0:N0}",hero.getEarnedMoney(wave))+ " 골드를 획득!", new Vector2(100, 170), 12, Color.White);
                 Font.FreetypeFont.DrawString(spriteBatch, "다음 스테이지에는 조금 더 강한 용사가 나타납니다.", new Vector2(220, 350), -0.1f, 14, Color.White);
                 Font.FreetypeFont.DrawString(spriteBatch, "주의하세요.", new Vector2(240, 370), -0.1f, 14, Color.LightCyan);
             }
